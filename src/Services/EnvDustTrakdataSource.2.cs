@@ -1,0 +1,59 @@
+using System;
+using System.Linq;
+using System.Net.Sockets;
+using NotifyPropertyChangedPattern;
+using System.ComponentModel;
+
+namespace Environmental_DustTrak_Checkout.Services
+{
+	/// <summary>
+	/// Manages the communication with the instrument and background thread to get the data
+	/// </summary>
+	public class EnvDustTrakDataSource : ObservableViewModelObject
+	{
+		AsyncTcpClient client;
+		BackgroundWorker worker;
+		readonly ObservableEnvDustTrakData observables;
+		Boolean errorOccurred;
+
+		/// <summary>
+		/// Constructor
+		/// </summary>
+		/// <param name="addr"></param>
+		/// <param name="port"></param>
+		public EnvDustTrakDataSource(String addr, int port)
+		{
+			client = new AsyncTcpClient(addr, port);
+			worker = new BackgroundWorker();
+			worker.WorkerSupportsCancellation = true;
+			observables = new ObservableEnvDustTrakData();
+			// Property changes on the observables are re-raised through this object's handler.
+			observables.PropertyChanged += RaisePropertyChangedEvent;
+			// Neither model type flag is set at construction.
+			observables.IsBasicType = false;
+			observables.IsAdvancedType = false;
+		}
+
+		/// <summary>
+		/// Disconnect from instrument
+		/// </summary>
+		public void Disconnect()
+		{
+			// CancelAsync only sets CancellationPending, and the worker must check it. The call
+			// returns without waiting for the worker to stop.
+			worker.CancelAsync();
+			observables.Disconnect();
+			// The client is closed only if connected, so repeat calls or calls before connecting
+			// skip it.
+			if (client.Connected)
+				client.Disconnect();
+		}
+
+		#region Properties
+		public ObservableEnvDustTrakData Observables
+		{
+			get { return observables; }
+		}
+		#endregion
+	}
+}
