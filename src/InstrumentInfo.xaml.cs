@@ -300,7 +300,7 @@ namespace Environmental_DustTrak_Checkout
             if (setInstTime.ShowDialog() == true)
             {
                 // get the date/time
-                string newDateTime = setInstTime.newDateTime;
+                System.DateTime newDateTime = setInstTime.newDateTime;
 
                 // try to set the instrument date/time
                 if (!mainWindow.dataProvider.WriteDateTime(newDateTime))

@@ -9,7 +9,7 @@ namespace Environmental_DustTrak_Checkout.Services
     /// Creates a data source specific to the ED DustTrak
     /// to read model, serial number, cumalative concentration etc.,
     /// </summary>
-    public class EnvDustTrakDataSource
+    public partial class EnvDustTrakDataSource
     {
         #region Constants
 
@@ -116,32 +116,9 @@ namespace Environmental_DustTrak_Checkout.Services
         /// Default constructor populates the private fields
         /// with defialts specific to the DustTrak
         /// </summary>
-        public EnvDustTrakDataSource( )
+        public EnvDustTrakDataSource( ) : this( null, 3602 )
         {
-            device = new DeviceCommunication( );
-
-            // IpAddress is read from the DeviceCommunication that was just created, so it is
-            // normally empty. Connect then searches for a 169.254 gateway.
-            if ( !ConnectToDevice( IpAddress, 3602, true ) )
-            {
-                Disconnect( );
-            }
-        }
-
-        /// <summary>
-        /// Parametrized constructor populates the private fields.
-        /// It connects to the device
-        /// </summary>
-        /// <param name="ipAddress"> IP Address of device </param>
-        /// <param name="port"> Port Number of device </param>
-        public EnvDustTrakDataSource( String ipAddress, int port )
-        {
-            device = new DeviceCommunication( );
-
-            if ( !ConnectToDevice( ipAddress, port, true ) )
-            {
-                Disconnect( );
-            }
+            // No address is given, so Connect searches for a 169.254 gateway.
         }
 
         #endregion constructors and destructor
@@ -446,14 +423,6 @@ namespace Environmental_DustTrak_Checkout.Services
         }
 
         /// <summary>
-        /// ensure the communicatio interface is disconnected
-        /// </summary>
-        public void Disconnect( )
-        {
-            device.Disconnect( );
-        }
-
-        /// <summary>
         /// This is only called if the OOS sequence is selected as the method must block until the
         /// service menu is entered on the device. On success or failure or any other response, 
         /// we just return and let the UI with the progress continue. The only other way to leave
@@ -493,8 +462,8 @@ namespace Environmental_DustTrak_Checkout.Services
 
             String responseText;
 
-            // Model is stored even when it is in neither list. In that case DTType keeps its
-            // previous value.
+            // Model is stored even when it is in neither list. In that case DTType and the
+            // model type flags keep their previous values.
             if ( DoCommand( ReadModelCmd, out responseText ) )
             {
                 Model = responseText;
@@ -504,6 +473,8 @@ namespace Environmental_DustTrak_Checkout.Services
                     if ( basicModel == Model )
                     {
                         DTType = DUSTTRAK_TYPE.BASIC;
+                        observables.IsBasicType = true;
+                        observables.IsAdvancedType = false;
 
                         break;
                     }
@@ -514,6 +485,8 @@ namespace Environmental_DustTrak_Checkout.Services
                     if ( proModel == Model )
                     {
                         DTType = DUSTTRAK_TYPE.ADV;
+                        observables.IsBasicType = false;
+                        observables.IsAdvancedType = true;
 
                         break;
                     }

@@ -9,9 +9,8 @@ namespace Environmental_DustTrak_Checkout.Services
 	/// <summary>
 	/// Manages the communication with the instrument and background thread to get the data
 	/// </summary>
-	public class EnvDustTrakDataSource : ObservableViewModelObject
+	public partial class EnvDustTrakDataSource : ObservableViewModelObject
 	{
-		AsyncTcpClient client;
 		BackgroundWorker worker;
 		readonly ObservableEnvDustTrakData observables;
 		Boolean errorOccurred;
@@ -23,7 +22,7 @@ namespace Environmental_DustTrak_Checkout.Services
 		/// <param name="port"></param>
 		public EnvDustTrakDataSource(String addr, int port)
 		{
-			client = new AsyncTcpClient(addr, port);
+			device = new DeviceCommunication(addr, port);
 			worker = new BackgroundWorker();
 			worker.WorkerSupportsCancellation = true;
 			observables = new ObservableEnvDustTrakData();
@@ -32,6 +31,11 @@ namespace Environmental_DustTrak_Checkout.Services
 			// Neither model type flag is set at construction.
 			observables.IsBasicType = false;
 			observables.IsAdvancedType = false;
+
+			if (!ConnectToDevice(addr, port, true))
+			{
+				Disconnect();
+			}
 		}
 
 		/// <summary>
@@ -43,10 +47,8 @@ namespace Environmental_DustTrak_Checkout.Services
 			// returns without waiting for the worker to stop.
 			worker.CancelAsync();
 			observables.Disconnect();
-			// The client is closed only if connected, so repeat calls or calls before connecting
-			// skip it.
-			if (client.Connected)
-				client.Disconnect();
+			// ensure the communication interface is disconnected
+			device.Disconnect();
 		}
 
 		#region Properties

@@ -5,6 +5,9 @@ namespace Environmental_DustTrak_Checkout.Services
 {
 	public partial class ObservableEnvDustTrakData : ObservableViewModelObject
 	{
+		private bool isBasicType;
+		private bool isAdvancedType;
+
 		public ObservableEnvDustTrakData()
 		{
 		}
@@ -14,6 +17,38 @@ namespace Environmental_DustTrak_Checkout.Services
 		/// </summary>
 		public void Disconnect()
 		{
+		}
+
+		/// <summary>
+		/// True when the model read is a basic type.
+		/// </summary>
+		public bool IsBasicType
+		{
+			get { return isBasicType; }
+			set
+			{
+				if (isBasicType != value)
+				{
+					isBasicType = value;
+					RaisePropertyChangedEvent("IsBasicType");
+				}
+			}
+		}
+
+		/// <summary>
+		/// True when the model read is an advanced (ADV) type.
+		/// </summary>
+		public bool IsAdvancedType
+		{
+			get { return isAdvancedType; }
+			set
+			{
+				if (isAdvancedType != value)
+				{
+					isAdvancedType = value;
+					RaisePropertyChangedEvent("IsAdvancedType");
+				}
+			}
 		}
 	}
 }
