@@ -1153,8 +1153,7 @@ namespace Environmental_DustTrak_Checkout.Services
                 {
                     logModeSettings = response.Split( sep );
 
-                    // Fields 0 to 10 are mapped in order. Both autoZeroEnable and name read index
-                    // 10.
+                    // Fields 0 to 11 are mapped in order.
                     logMode.startTime = logModeSettings[ 0 ];
                     logMode.startDate = logModeSettings[ 1 ];
                     logMode.interval = logModeSettings[ 2 ];
@@ -1166,7 +1165,7 @@ namespace Environmental_DustTrak_Checkout.Services
                     logMode.useStartDate = logModeSettings[ 8 ];
                     logMode.autoZeroInterval = logModeSettings[ 9 ];
                     logMode.autoZeroEnable = logModeSettings[ 10 ];
-                    logMode.name = logModeSettings[ 10 ];
+                    logMode.name = logModeSettings[ 11 ];
 
                     returnStatus = true;
                 }
@@ -1446,8 +1445,8 @@ namespace Environmental_DustTrak_Checkout.Services
 
                     flowEnvironment = response.Split( sep );
 
-                    // At least 24 fields are expected. Indexes 22 and 23 are also read as the
-                    // external temperature and its in-use flag.
+                    // 26 fields are expected. Indexes 24 and 25 are the external temperature and
+                    // its in-use flag.
                     flowEnv.volumetricFlow = float.Parse( flowEnvironment[ 0 ], englishUSCulture ).ToString( "0.00" );
                     flowEnv.standardFlow = flowEnvironment[ 1 ];
                     flowEnv.pcbTemperature = flowEnvironment[ 2 ];
@@ -1473,8 +1472,8 @@ namespace Environmental_DustTrak_Checkout.Services
                     flowEnv.state6 = flowEnvironment[ 22 ];
                     flowEnv.state7 = flowEnvironment[ 23 ];
 
-                    flowEnv.extTemperature = flowEnvironment[ 22 ];
-                    flowEnv.extTemperatureInUse = flowEnvironment[ 23 ];
+                    flowEnv.extTemperature = flowEnvironment[ 24 ];
+                    flowEnv.extTemperatureInUse = flowEnvironment[ 25 ];
 
                     returnStatus = true;
                 }
