@@ -16,10 +16,11 @@ namespace Environmental_DustTrak_Checkout.Services
 		Boolean errorOccurred;
 
 		/// <summary>
-		/// Constructor
+		/// Parametrized constructor populates the private fields.
+		/// It connects to the device
 		/// </summary>
-		/// <param name="addr"></param>
-		/// <param name="port"></param>
+		/// <param name="addr"> IP Address of device </param>
+		/// <param name="port"> Port Number of device </param>
 		public EnvDustTrakDataSource(String addr, int port)
 		{
 			device = new DeviceCommunication(addr, port);

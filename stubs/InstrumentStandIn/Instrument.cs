@@ -22,7 +22,7 @@ namespace InstrumentStandIn
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
         // Log mode names as the program sends them (its LOG_MODE_TYPE), numbered in that order.
-        public static readonly string[] LogModeNames =
+        static readonly string[] LogModeNames =
             { "SURVEY", "MANUAL", "PROGRAM_1", "PROGRAM_2", "PROGRAM_3", "PROGRAM_4", "PROGRAM_5" };
 
         static readonly string[] AdvancedModels = { "8533", "8534", "8543", "8543-M" };
@@ -58,7 +58,7 @@ namespace InstrumentStandIn
         public DateTime FilterChangeDate { get; private set; } = DateTime.Today.AddDays(-30);
         public double FilterConcentration { get; private set; } = 12.5;
         public int CurrentLogMode { get; private set; } = 1;
-        public Dictionary<string, string[]> LogModes { get; } = new Dictionary<string, string[]>();
+        Dictionary<string, string[]> LogModes { get; } = new Dictionary<string, string[]>();
         public double FlowCal { get; private set; } = 1.00;
         public double ExtTemperature { get; set; } = 21.5;
         public bool ExtTemperatureInUse { get; } = true;
