@@ -1122,7 +1122,7 @@ namespace Environmental_DustTrak_Checkout.Services
             bool returnStatus = false;
 
             // Sets the log mode to log type specified. Log modes are defined in LOG_MODE_TYPE
-            String cmd = WriteCurrentLogModeCmd + (uint)type;
+            String cmd = WriteCurrentLogModeCmd + " " + (uint)type;
 
             String response;
 
@@ -1184,7 +1184,7 @@ namespace Environmental_DustTrak_Checkout.Services
 
             // Sets the log mode settings. This uses current settings in the device. They must
             // have been captured by ReadLogModeSettings() for this to work correctly.
-            String cmd = WriteLogModeSettingsCmd + LOG_MODE_TYPE.SURVEY;
+            String cmd = WriteLogModeSettingsCmd + " " + LOG_MODE_TYPE.SURVEY;
 
             String response;
 

@@ -27,9 +27,6 @@ namespace InstrumentStandIn
 
         static readonly string[] AdvancedModels = { "8533", "8534", "8543", "8543-M" };
 
-        // Commands sent without a space before their argument.
-        static readonly string[] PrefixCommands = { "WMODECURLOG", "WMODELOG" };
-
         readonly object gate = new object();
         readonly Random random = new Random();
         readonly ManualResetEventSlim shutDown = new ManualResetEventSlim(false);
@@ -178,12 +175,6 @@ namespace InstrumentStandIn
                 int space = line.IndexOf(' ');
                 string name = space < 0 ? line : line.Substring(0, space);
                 string arg = space < 0 ? "" : line.Substring(space + 1).Trim();
-                string prefix = PrefixCommands.FirstOrDefault(p => name.StartsWith(p, StringComparison.Ordinal));
-                if (space < 0 && prefix != null)
-                {
-                    arg = name.Substring(prefix.Length);
-                    name = prefix;
-                }
 
                 try
                 {

@@ -48,7 +48,7 @@ namespace Environmental_DustTrak_Checkout.Tests
 
                 // A named command sent with its retry.
                 Assert.False(source.WriteCurrentLogMode((LOG_MODE_TYPE)9));
-                Assert.Contains("WMODECURLOG9", source.LastError);
+                Assert.Contains("WMODECURLOG 9", source.LastError);
 
                 // The connection still serves the next command.
                 Assert.True(source.ReadModel());
