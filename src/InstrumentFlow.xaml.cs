@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using Environmental_DustTrak_Checkout.Resources;
@@ -19,9 +20,9 @@ namespace Environmental_DustTrak_Checkout
 
         /// <summary>
         /// Last value read from or saved to the instrument. It is written back when leaving the
-        /// screen or starting a check.
+        /// screen or starting a check; null until a value has been read.
         /// </summary>
-        private string oldFlow = "1.00";
+        private string oldFlow;
 	
 	public InstrumentFlow()
         {
@@ -30,6 +31,8 @@ namespace Environmental_DustTrak_Checkout
 
         public void Initialize()
         {
+            // A new connection may be another instrument, so an earlier one's value is not kept.
+            oldFlow = null;
         }
 
         /// <summary>
@@ -156,7 +159,12 @@ namespace Environmental_DustTrak_Checkout
         {
             MainWindow oWindow = (MainWindow)Window.GetWindow(this);
 
-            float flVal = System.Convert.ToSingle(FlowValue.Text);
+            float flVal;
+            if (!float.TryParse(FlowValue.Text, NumberStyles.Float, CultureInfo.CurrentCulture, out flVal))
+            {
+                MessageBox.Show(Strings.T_Invalid_input, "Flow");
+                return;
+            }
 
             // The limit is tested before stepping. For example, 1.49 steps to 1.50, and 1.50 stays
             // at 1.50.
@@ -173,7 +181,12 @@ namespace Environmental_DustTrak_Checkout
         {
             MainWindow oWindow = (MainWindow)Window.GetWindow(this);
 
-            float flVal = System.Convert.ToSingle(FlowValue.Text);
+            float flVal;
+            if (!float.TryParse(FlowValue.Text, NumberStyles.Float, CultureInfo.CurrentCulture, out flVal))
+            {
+                MessageBox.Show(Strings.T_Invalid_input, "Flow");
+                return;
+            }
 
             if (flVal > FLOW_CAL_MIN)
             {
@@ -214,8 +227,8 @@ namespace Environmental_DustTrak_Checkout
 	    {
                 MessageBox.Show("Flow calibration value has been saved.", "Flow");
 
-                // Only a successful save moves the restore point.
-                oldFlow = FlowValue.Text;
+                // Only a successful save moves the restore point, to the value last written.
+                oldFlow = oWindow.dataProvider.FlowCal;
 	    }
 	    else
 	    {
@@ -226,6 +239,12 @@ namespace Environmental_DustTrak_Checkout
         private void SetFlowValue(string value)
         {
             MainWindow oWindow = (MainWindow)Window.GetWindow(this);
+
+            // Nothing is written before a value has been read from the instrument.
+            if (value == null)
+            {
+                return;
+            }
 
             FlowValue.Text = value;
             // The instrument gets each change at once. On a write failure the box still keeps the
