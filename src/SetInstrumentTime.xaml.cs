@@ -21,6 +21,12 @@ namespace Environmental_DustTrak_Checkout
 
         private void SendButton_Click(object sender, RoutedEventArgs e)
         {
+            // With the date cleared or not a date, the dialog stays open.
+            if (!NewDate.SelectedDate.HasValue)
+            {
+                return;
+            }
+
             // The picked date is at midnight. Adding a 14:30:00 time of day gives that date at
             // 14:30, and setting DialogResult closes the dialog.
             newDateTime = NewDate.SelectedDate.Value;
