@@ -46,10 +46,12 @@ namespace Environmental_DustTrak_Checkout.Services
             }
             catch (SocketException e)
             {
+                socket?.Close();
                 throw new ClientSocketException(e.Message);
             }
             catch (Exception e)
             {
+                socket?.Close();
                 throw new ClientSocketException(e.Message);
             }
         }
@@ -129,7 +131,14 @@ namespace Environmental_DustTrak_Checkout.Services
         {
             if (socket != null)
             {
-                socket.Shutdown(SocketShutdown.Both);
+                try
+                {
+                    socket.Shutdown(SocketShutdown.Both);
+                }
+                catch (SocketException)
+                {
+                    // the peer has already dropped the link; Close below still releases the socket
+                }
                 socket.Close();
 
                 socket = null;
@@ -170,8 +179,8 @@ namespace Environmental_DustTrak_Checkout.Services
                         // A fresh decoder per chunk means a multibyte UTF-8 character split
                         // between two receives is not rejoined.
                         System.Text.Decoder d = System.Text.Encoding.UTF8.GetDecoder();
-                        d.GetChars(bytesReceived, 0, bytes, chars, 0);
-                        response = response + new string(chars);
+                        int count = d.GetChars(bytesReceived, 0, bytes, chars, 0);
+                        response = response + new string(chars, 0, count);
                     }
 
                     ndx += bytes;
