@@ -348,9 +348,13 @@ namespace Environmental_DustTrak_Checkout
                 // send the command
                 if (mainWindow.dataProvider.Shutdown())
                 {
-                    // Only a successful shutdown toggles this page to disconnected. If Shutdown
-                    // returns false, nothing further happens here.
+                    // Only a successful shutdown toggles this page to disconnected. A failure
+                    // shows the provider's last error.
                     this.ConnectButton_Click(this, new RoutedEventArgs());
+                }
+                else
+                {
+                    MessageBox.Show(mainWindow.dataProvider.LastError, Strings.T_Env_DustTrak_Checkout);
                 }
             }
         } // end ShutDownButton_Click()

@@ -380,14 +380,20 @@ namespace Environmental_DustTrak_Checkout
         {
             MainWindow mainWindow = Window.GetWindow(this) as MainWindow;
 
-            // read the ADC
-            mainWindow.dataProvider.ReadADC();
-            // The read results are not checked. After a failed read, the fields show whatever the
-            // provider last held.
+            // read the ADC; a failed read shows its error and leaves the fields as they were
+            if (!mainWindow.dataProvider.ReadADC())
+            {
+                MessageBox.Show(mainWindow.dataProvider.LastError, Strings.T_Env_DustTrak_Checkout);
+                return;
+            }
             this.ADC9Value.Text = mainWindow.dataProvider.Adc.gain1000;
 
             // read the DAC
-            mainWindow.dataProvider.ReadDAC();
+            if (!mainWindow.dataProvider.ReadDAC())
+            {
+                MessageBox.Show(mainWindow.dataProvider.LastError, Strings.T_Env_DustTrak_Checkout);
+                return;
+            }
             // The photometric offset from the DAC read becomes the starting value for the next
             // Set.
             this.PhotoSetting.Text = mainWindow.dataProvider.Dac.photometericOffset;

@@ -22,7 +22,7 @@ namespace Environmental_DustTrak_Checkout.Controls {
             int intValue = 0;
 
             if (!int.TryParse(newNum, out intValue)) {
-                return 0;
+                return ValidateNumber(0, minValue, maxValue);
             }
 
             return ValidateNumber(intValue, minValue, maxValue);

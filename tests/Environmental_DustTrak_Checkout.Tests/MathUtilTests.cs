@@ -19,7 +19,7 @@ namespace Environmental_DustTrak_Checkout.Tests
         [Theory]
         [InlineData("-3", 0, 59, 0)]
         [InlineData("75", 0, 59, 59)]
-        [InlineData("x", 5, 59, 0)]    // unparsed text gives 0, even below the minimum
+        [InlineData("x", 5, 59, 5)]    // unparsed text counts as 0, clamped to the range
         [InlineData("3", 9, 5, 5)]     // minimum above maximum: the maximum wins
         public void ValidateNumber_Clamps(string num, int min, int max, int expected)
         {
