@@ -155,7 +155,7 @@ namespace Environmental_DustTrak_Checkout
                 else
                 {
                     // use the hardwired port
-                    mainWindow.dataProvider = new EnvDustTrakDataSource(ipAddress, 3602);
+                    mainWindow.dataProvider = new EnvDustTrakDataSource(ipAddress, CommunicationDefaults.Port3602);
                 }
 
                 // test if the instrument was detected

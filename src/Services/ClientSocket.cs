@@ -100,7 +100,7 @@ namespace Environmental_DustTrak_Checkout.Services
             catch (SocketException e)
             {
                 //if we get this error then we are still connected, but the send would block (we set the socket mode to non-blocking which means we wont block and this is the error we get)
-                if (e.NativeErrorCode.Equals(10035))
+                if (e.NativeErrorCode.Equals((int)SocketError.WouldBlock))
                 {
                     Trace.WriteLine("Still Connected, but the Send would block");
                     results = true;

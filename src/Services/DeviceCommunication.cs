@@ -55,7 +55,7 @@ namespace Environmental_DustTrak_Checkout.Services
             if ( String.IsNullOrEmpty( IpAddress ) || IpAddress.CompareTo( InvalidIPAddress ) == 0 )
             {
                 // Look for the connected device
-                IpAddress = FindDevice( "169.254" );
+                IpAddress = FindDevice( CommunicationDefaults.USBAddrPrefix );
             }
 
             // If the device is not found, use the loopback IP address
@@ -70,7 +70,7 @@ namespace Environmental_DustTrak_Checkout.Services
             {
                 // Zero or a negative port means unset and is replaced with 3602. This is the same
                 // port the data source constructor passes.
-                Port = 3602;
+                Port = CommunicationDefaults.Port3602;
             }
 
             // Always ensure that the connection is closed before opening a connection.

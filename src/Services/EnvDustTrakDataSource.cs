@@ -116,7 +116,7 @@ namespace Environmental_DustTrak_Checkout.Services
         /// Default constructor populates the private fields
         /// with defialts specific to the DustTrak
         /// </summary>
-        public EnvDustTrakDataSource( ) : this( null, 3602 )
+        public EnvDustTrakDataSource( ) : this( null, CommunicationDefaults.Port3602 )
         {
             // No address is given, so Connect searches for a 169.254 gateway.
         }
@@ -999,7 +999,7 @@ namespace Environmental_DustTrak_Checkout.Services
 
             // The three values are joined with commas and sent without validation. The caller must
             // supply them in the format the device expects.
-            String cmd = "WSZERO " + dacOn + "," + dacOff + "," + dacLevel;
+            String cmd = WriteLaserZeroCmd + " " + dacOn + "," + dacOff + "," + dacLevel;
 
             String response = "";
 
