@@ -40,11 +40,11 @@ namespace Environmental_DustTrak_Checkout
         /// </summary>
         public void Selected()
         {
-            MainWindow ow = (MainWindow)Window.GetWindow(this);
+            MainWindow oWindow = (MainWindow)Window.GetWindow(this);
 
-            if (ow.dataProvider.ReadFlowCal())
+            if (oWindow.dataProvider.ReadFlowCal())
             {
-		FlowValue.Text = ow.dataProvider.FlowCal;
+		FlowValue.Text = oWindow.dataProvider.FlowCal;
 
                 oldFlow = FlowValue.Text;
             }

@@ -207,7 +207,7 @@ namespace Environmental_DustTrak_Checkout.Services
         /// something that can take time so we only do it when absolutely
         /// necessary.
         /// </summary>
-        private bool OpenConnection( string addr, int p )
+        private bool OpenConnection( string addr, int port )
         {
             LastError = String.Empty;
 
@@ -244,7 +244,7 @@ namespace Environmental_DustTrak_Checkout.Services
 
                 // Constructing ClientSocket is what opens the connection. It reports a failure by
                 // throwing ClientSocketException, which is caught below.
-                clientSocket = new ClientSocket( addr, p );
+                clientSocket = new ClientSocket( addr, port );
             }
 
             // If the specified address is invalid then we need to display an error.
@@ -276,7 +276,7 @@ namespace Environmental_DustTrak_Checkout.Services
         /// <returns> gateway address string on successful connect. empty string other wise </returns>
         private string FindDevice( string addrGrp )
         {
-            String dt = String.Empty;
+            String gatewayAddress = String.Empty;
             bool foundGateway = false;
 
             foreach ( var nic in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces( ) )
@@ -288,7 +288,7 @@ namespace Environmental_DustTrak_Checkout.Services
 
                         if ( gateway.Address.ToString( ).StartsWith( addrGrp ) )
                         {
-                            dt = gateway.Address.ToString( );
+                            gatewayAddress = gateway.Address.ToString( );
                             foundGateway = true;
                             break;
                         }
@@ -296,7 +296,7 @@ namespace Environmental_DustTrak_Checkout.Services
                 }
             }
 
-            return dt;
+            return gatewayAddress;
         }
     }
 }

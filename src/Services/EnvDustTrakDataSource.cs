@@ -44,8 +44,8 @@ namespace Environmental_DustTrak_Checkout.Services
         private const string ReadZeroCmd = "RMZERO";
         private const string ReadStateCmd = "MSTATE";
         private const string ReadFlowEnvCmd = "RMFLOWENV";
-        private const string ReadCurrentIPAddress = "RMODEIP";
-        private const string WriteIPAddress = "WMODEIP";
+        private const string ReadCurrentIPAddressCmd = "RMODEIP";
+        private const string WriteIPAddressCmd = "WMODEIP";
         private const string DeleteDatabaseCmd = "DBDELETE";
         private const string OpenServicePasswordCmd = "XSCTJDGCDDNJTGV";
         private const string ReadMetricsCmd = "MDREAD";
@@ -1602,7 +1602,7 @@ namespace Environmental_DustTrak_Checkout.Services
 
             string response;
 
-            if ( DoCommand( ReadCurrentIPAddress, out response, true ) )
+            if ( DoCommand( ReadCurrentIPAddressCmd, out response, true ) )
             {
                 String[] ipAddress;
 
@@ -1653,7 +1653,7 @@ namespace Environmental_DustTrak_Checkout.Services
 
             // The current address, mask and gateway are sent with the given type. Set
             // currentIPAddressObject first, usually through ReadIPAddress followed by edits.
-            String cmd = WriteIPAddress + " " + type + "," + 
+            String cmd = WriteIPAddressCmd + " " + type + "," + 
                 currentIPAddressObject.currentIPAddress + "," + 
                 currentIPAddressObject.currentSubnetMask + "," + 
                 currentIPAddressObject.currentGateway;
