@@ -61,8 +61,6 @@ namespace Environmental_DustTrak_Checkout
         /// <returns>Returns true if the display needed updating, false otherwise.</returns>
         public bool DoTasks()
         {
-            MainWindow mainWindow = Window.GetWindow(this) as MainWindow;
-
             // Nothing on this page changes per tick, so this always reports false.
             bool interfaceChanged = false;
 

@@ -111,7 +111,7 @@ namespace Environmental_DustTrak_Checkout
                         float total_total = 0;
                         // Sums are kept in float, and every slot up to averageValue is summed.
                         // This relies on the counter having just reached that count.
-                        float samples = Convert.ToSingle(averageValue);
+                        float samples = averageValue;
                         float value = 0;
                         dataCounter = 0;
 
@@ -311,7 +311,7 @@ namespace Environmental_DustTrak_Checkout
                 // one slot.
                 if (average > 0 && average <= 86400)
                 {
-                    averageValue = Convert.ToInt32(AveragingValue.Text);
+                    averageValue = average;
                     Environmental_DustTrak_Checkout.Properties.Settings.Default.DataAverageReadings = AveragingValue.Text;
                     Environmental_DustTrak_Checkout.Properties.Settings.Default.Save();
                     // Resizing drops any readings collected toward the current block.

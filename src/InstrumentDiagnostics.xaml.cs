@@ -45,8 +45,6 @@ namespace Environmental_DustTrak_Checkout
         /// <returns>Returns true if the display needed updating, false otherwise.</returns>
         public bool DoTasks()
         {
-            MainWindow mainWindow = Window.GetWindow(this) as MainWindow;
-
             bool interfaceChanged = false;
 
             // Nothing here updates per tick, so this always returns false.
@@ -71,14 +69,8 @@ namespace Environmental_DustTrak_Checkout
             string response = "";
             // The out value is shown whether or not the call succeeds. On failure the box shows
             // whatever the provider assigned to it.
-            if (mainWindow.dataProvider.GetResponse(command, out response))
-            {
-                Response.Text = response;
-            }
-            else
-            {
-                Response.Text = response;
-            }
+            mainWindow.dataProvider.GetResponse(command, out response);
+            Response.Text = response;
         } // end SendCommandButton_Click()
 
         #endregion

@@ -157,8 +157,6 @@ namespace Environmental_DustTrak_Checkout
 
         private void IncrementFlow_Click(object sender, RoutedEventArgs e)
         {
-            MainWindow oWindow = (MainWindow)Window.GetWindow(this);
-
             float flVal;
             if (!float.TryParse(FlowValue.Text, NumberStyles.Float, CultureInfo.CurrentCulture, out flVal))
             {
@@ -179,8 +177,6 @@ namespace Environmental_DustTrak_Checkout
 
         private void DecrementFlow_Click(object sender, RoutedEventArgs e)
         {
-            MainWindow oWindow = (MainWindow)Window.GetWindow(this);
-
             float flVal;
             if (!float.TryParse(FlowValue.Text, NumberStyles.Float, CultureInfo.CurrentCulture, out flVal))
             {

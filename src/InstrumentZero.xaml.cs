@@ -72,7 +72,6 @@ namespace Environmental_DustTrak_Checkout
         }
 
         private ZERO_TEST_STATE state = ZERO_TEST_STATE.IDLE;
-        private int ZeroProgress = 0;
         private bool running = false;
 
         /// <summary>
@@ -111,9 +110,8 @@ namespace Environmental_DustTrak_Checkout
 					{
 						int curr = System.Convert.ToInt32(main.dataProvider.ZeroProgress.currentCount);
 						int max = System.Convert.ToInt32(main.dataProvider.ZeroProgress.maxCount);
-						ZeroProgress = curr;
 						ZeroProgressBar.Maximum = max;
-						ZeroProgressBar.Value = ZeroProgress;
+						ZeroProgressBar.Value = curr;
 
 						// Zeroing is complete when the current count equals the reported maximum.
 						// For example, 60 of 60 moves to END.

@@ -34,13 +34,11 @@ namespace Environmental_DustTrak_Checkout.Controls {
                 switch (type) {
                     case INDICATOR_TYPE.GOOD:
                         // These keys must match the DrawingImage keys in the XAML resources.
-                        ImageSource greenCircle = (ImageSource)this.Resources["GreenCircle"];
-                        this.IndicatorLightControl.Source = greenCircle;
+                        this.IndicatorLightControl.Source = (ImageSource)this.Resources["GreenCircle"];
                         break;
 
                     case INDICATOR_TYPE.BAD:
-                        ImageSource redCircle = (ImageSource)this.Resources["RedCircle"];
-                        this.IndicatorLightControl.Source = redCircle;
+                        this.IndicatorLightControl.Source = (ImageSource)this.Resources["RedCircle"];
                         break;
                 }
             }

@@ -62,7 +62,7 @@ namespace Environmental_DustTrak_Checkout.Services
             {
                 // True whenever a socket object exists, even if the peer has gone; use IsConnected
                 // for a live check.
-                return socket == null ? false : true;
+                return socket != null;
             }
         }
 

@@ -717,9 +717,7 @@ namespace Environmental_DustTrak_Checkout.Services
 
             String response;
 
-            String command = WriteFilterChangeDateCmd;
-
-            if ( DoCommand( command, out response ) )
+            if ( DoCommand( WriteFilterChangeDateCmd, out response ) )
             {
                 returnStatus = true;
             }
