@@ -36,7 +36,8 @@ namespace Environmental_DustTrak_Checkout
         }
 
         /// <summary>
-        /// Every handler casts the host window to MainWindow, so this control must sit inside one.
+        /// The handlers that reach the instrument cast the host window to MainWindow, so this
+        /// control must sit inside one.
         /// </summary>
         public void Selected()
         {

@@ -1025,8 +1025,8 @@ namespace Environmental_DustTrak_Checkout.Services
         }
 
         /// <summary>
-        /// This sends any raw command through the same CRLF, ERR check and retry handling as the
-        /// named commands, without retry.
+        /// This sends any raw command through the same CRLF and ERR check as the named commands,
+        /// without retry.
         /// </summary>
         public bool GetResponse( String command, out String response )
         {
