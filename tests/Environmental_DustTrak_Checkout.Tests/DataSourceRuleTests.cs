@@ -5,7 +5,7 @@ using Xunit;
 namespace Environmental_DustTrak_Checkout.Tests
 {
     /// <summary>
-    /// The rules, branches and error paths the jobs rest on.
+    /// The rules, branches and error paths the tasks rest on.
     /// </summary>
     public class DataSourceRuleTests
     {

@@ -8,9 +8,9 @@ using Xunit;
 namespace Environmental_DustTrak_Checkout.Tests
 {
     /// <summary>
-    /// One test a job of shared/JOBS.md, calling the data source as that job's handler does.
+    /// One test for each task the technician runs, calling the data source as that task's handler does.
     /// </summary>
-    public class JobTests
+    public class CheckoutTaskTests
     {
         static float Number(string text)
         {
@@ -18,7 +18,7 @@ namespace Environmental_DustTrak_Checkout.Tests
         }
 
         [Fact]
-        public void Job02_ConnectIdentifyDisconnect()
+        public void ConnectIdentifyDisconnect()
         {
             using (var bench = new Bench())
             {
@@ -37,7 +37,7 @@ namespace Environmental_DustTrak_Checkout.Tests
         }
 
         [Fact]
-        public void Job03_StatusEachSecond()
+        public void StatusEachSecond()
         {
             using (var bench = new Bench())
             {
@@ -55,7 +55,7 @@ namespace Environmental_DustTrak_Checkout.Tests
         }
 
         [Fact]
-        public void Job04_SetTheInstrumentClock()
+        public void SetTheInstrumentClock()
         {
             using (var bench = new Bench())
             {
@@ -68,7 +68,7 @@ namespace Environmental_DustTrak_Checkout.Tests
         }
 
         [Fact]
-        public void Job05_ResetTheFilter()
+        public void ResetTheFilter()
         {
             using (var bench = new Bench())
             {
@@ -80,7 +80,7 @@ namespace Environmental_DustTrak_Checkout.Tests
         }
 
         [Fact]
-        public void Job06_ShutTheInstrumentDown()
+        public void ShutTheInstrumentDown()
         {
             using (var bench = new Bench())
             {
@@ -93,7 +93,7 @@ namespace Environmental_DustTrak_Checkout.Tests
         }
 
         [Fact]
-        public void Job07_LiveMeasurement()
+        public void LiveMeasurement()
         {
             using (var bench = new Bench())
             {
@@ -127,7 +127,7 @@ namespace Environmental_DustTrak_Checkout.Tests
         }
 
         [Fact]
-        public void Job08_FlowCalibration()
+        public void FlowCalibration()
         {
             using (var bench = new Bench())
             {
@@ -156,7 +156,7 @@ namespace Environmental_DustTrak_Checkout.Tests
         }
 
         [Fact]
-        public void Job09_AutoZero()
+        public void AutoZero()
         {
             using (var bench = new Bench())
             {
@@ -187,7 +187,7 @@ namespace Environmental_DustTrak_Checkout.Tests
         }
 
         [Fact]
-        public void Job10_LaserOffsetTest()
+        public void LaserOffsetTest()
         {
             using (var bench = new Bench())
             {
@@ -211,7 +211,7 @@ namespace Environmental_DustTrak_Checkout.Tests
         }
 
         [Fact]
-        public void Job11_RawCommand()
+        public void RawCommand()
         {
             using (var bench = new Bench())
             {
@@ -221,7 +221,7 @@ namespace Environmental_DustTrak_Checkout.Tests
         }
 
         [Fact]
-        public void Job12_PrintTheIPLabel()
+        public void PrintTheIPLabel()
         {
             using (var bench = new Bench())
             {
@@ -234,7 +234,7 @@ namespace Environmental_DustTrak_Checkout.Tests
         }
 
         [Fact]
-        public void Job13_IPAddressing()
+        public void IPAddressing()
         {
             using (var bench = new Bench())
             {
@@ -258,7 +258,7 @@ namespace Environmental_DustTrak_Checkout.Tests
         }
 
         [Fact]
-        public void Job15_ServiceCallsNoScreenUses()
+        public void ServiceCallsNoScreenUses()
         {
             using (var bench = new Bench())
             {
